@@ -64,6 +64,8 @@ namespace CarPhy
                 mRotationToSet = tmpInfo.mRotation;
                 mPositionToSet = tmpInfo.mPosition;
                 mPositionToSet += mRotationToSet * MOVE_EULER * mDefaultOffset;
+                RealCarPosition.x = mPositionToSet.x;
+                RealCarPosition.z = mPositionToSet.z;
             }
         }
 
