@@ -192,7 +192,7 @@ namespace CarPhy.Tests
             mScene.mRoad.transform.rotation = Quaternion.Euler(-8, 0, 0);
             Step(1, mPlayer);
             Assert.True(mModel.transform.position.y > 1, "climbs");
-            Assert.InRange(Mathf.DeltaAngle(0, DriftNode.localRotation.eulerAngles.x), -7f, -3f);
+            Assert.InRange(Mathf.DeltaAngle(0, DriftNode.localRotation.eulerAngles.x), -6f, -4.6f);
         }
     }
 }
