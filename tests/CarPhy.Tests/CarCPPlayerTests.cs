@@ -104,7 +104,7 @@ namespace CarPhy.Tests
             for (int frame = 0; frame < seconds * 60; frame++)
             {
                 Step(DELTA_TIME, mPlayer);
-                top = Mathf.Clamp(SpeedFactor(mPlayer), top, 9);
+                top = System.Math.Max(top, SpeedFactor(mPlayer));
             }
             Assert.InRange(top, 1.1f, 1 + maxLift);
             Step(2, mPlayer);
