@@ -110,7 +110,6 @@ namespace CarPhy {
                 }
             }
 
-            mCurrentGroundColor = mCurentPickColor;
             mLastDriftState = driftState;
             return state;
         }

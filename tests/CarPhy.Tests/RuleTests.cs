@@ -9,14 +9,14 @@ namespace CarPhy.Tests
     public class RuleTests : CarTestBase
     {
         [Fact]
-        public void DriftObjectDriftsOnlyOnBlueReachedAtSpeedAndRevertsOnClearGround()
+        public void DriftObjectDriftsOnlyOnBlueAtSpeedAndRevertsOnClearGround()
         {
             DriftObject drift = new DriftObject();
             EDRIFT_STATE state;
             Assert.Equal(ECAR_STATE.None, drift.CalculateCarState(Color.blue, 0.5f, DELTA_TIME, out state));
             Assert.Equal(EDRIFT_STATE.None, state);
-            Assert.Equal(ECAR_STATE.None, drift.CalculateCarState(Color.blue, 0.9f, DELTA_TIME, out state));
-            Assert.Equal(EDRIFT_STATE.None, state);
+            Assert.Equal(ECAR_STATE.Drift, drift.CalculateCarState(Color.blue, 0.9f, DELTA_TIME, out state));
+            Assert.Equal(EDRIFT_STATE.Drift, state);
 
             drift.CalculateCarState(Color.clear, 0.9f, DELTA_TIME, out state);
             drift.Update(DELTA_TIME);
