@@ -40,7 +40,7 @@ namespace CarPhy {
         // Update
         public void Update(float deltaTime)
         {
-            Interal_Update(deltaTime);
+            Internal_Update(deltaTime);
         }
 
         // Calculate State
@@ -49,40 +49,40 @@ namespace CarPhy {
                                         float deltaTime,
                                         out EDRIFT_STATE driftState)
         {
-            return Interal_CalculateCarState( currentColor,
+            return Internal_CalculateCarState( currentColor,
                                           speedUp,
                                           deltaTime,
                                           out driftState );
         }
 
 
-        private ECAR_STATE Interal_CalculateCarState(Color currentColor,
+        private ECAR_STATE Internal_CalculateCarState(Color currentColor,
                                                      float speedUp,
                                                      float deltaTime,
                                                      out EDRIFT_STATE driftState)
         {
             ECAR_STATE state = ECAR_STATE.None;
-            mCurentPickColor = currentColor;
+            mCurrentPickColor = currentColor;
             driftState = mLastDriftState;
 
             // Judge State
-            if (mCurentPickColor != mCurrentGroundColor)
+            if (mCurrentPickColor != mCurrentGroundColor)
             {
-                if (PickColorList.CLEAR_COLOR == mCurentPickColor)
+                if (PickColorList.CLEAR_COLOR == mCurrentPickColor)
                 {
                     // Revert
                     driftState = EDRIFT_STATE.Revert;
                     state = ECAR_STATE.None;
-                    mCurrentGroundColor = mCurentPickColor;
+                    mCurrentGroundColor = mCurrentPickColor;
                 }
                 else if (speedUp >= 0.8f)
                 {
                     // Drift
-                    if (PickColorList.DRIFT_COLOR == mCurentPickColor)
+                    if (PickColorList.DRIFT_COLOR == mCurrentPickColor)
                     {
                         driftState = EDRIFT_STATE.Drift;
                         state = ECAR_STATE.Drift;
-                        mCurrentGroundColor = mCurentPickColor;
+                        mCurrentGroundColor = mCurrentPickColor;
                     }
                 }
                 else
@@ -92,12 +92,12 @@ namespace CarPhy {
             }
             else // Keep Same
             {
-                if (PickColorList.CLEAR_COLOR == mCurentPickColor)
+                if (PickColorList.CLEAR_COLOR == mCurrentPickColor)
                 {
                     if (mLastDriftState != EDRIFT_STATE.Revert)
                     {
                         driftState = EDRIFT_STATE.None;
-                        mCurrentGroundColor = mCurentPickColor;
+                        mCurrentGroundColor = mCurrentPickColor;
                     }
                     else
                     {
@@ -115,7 +115,7 @@ namespace CarPhy {
         }
 
 
-        private void Interal_Update(float deltaTime)
+        private void Internal_Update(float deltaTime)
         {
             if (EDRIFT_STATE.Revert == mLastDriftState)
             {
@@ -125,7 +125,7 @@ namespace CarPhy {
 
 
         private Color mCurrentGroundColor;
-        private Color mCurentPickColor;
+        private Color mCurrentPickColor;
         private EDRIFT_STATE mLastDriftState = EDRIFT_STATE.None;
         private float mRevertTimePass = 0.0f;
     }

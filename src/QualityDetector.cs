@@ -71,17 +71,17 @@ namespace CarPhy
         // Detect Quality
         public RuntimeQuality DetectQuality()
         {
-            return Interal_DetectQuality();
+            return Internal_DetectQuality();
         }
 
-        private RuntimeQuality Interal_DetectQuality()
+        private RuntimeQuality Internal_DetectQuality()
         {
             RuntimeQuality rq = null;
-            DetectQualityByPlatforom(out rq);
+            DetectQualityByPlatform(out rq);
             return rq;
         }
 
-        private void DetectQualityByPlatforom(out RuntimeQuality rq)
+        private void DetectQualityByPlatform(out RuntimeQuality rq)
         {
             RuntimePlatform platform = Application.platform;
             switch (platform)
