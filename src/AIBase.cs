@@ -295,7 +295,7 @@ namespace CarPhy
 
         protected Vector3 mPositionToSet;
         protected Quaternion mRotationToSet;
-        protected Vector3 mDelTaTranslate;
+        protected Vector3 mDeltaTranslate;
         protected Vector3 RealCarPosition;
         protected Vector3 BoxOffset;
         protected Vector3 mOffset;

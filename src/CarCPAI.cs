@@ -160,8 +160,8 @@ namespace CarPhy
             CURRENT_VALUE = Mathf.Lerp(CURRENT_VALUE, TARGET_VALUE, CHANGE_TIME_PASS / RANDOM_SECONDS);
             Vector3 offset = mCurrentSampleRotation * (Vector3.right * CURRENT_VALUE);
 
-            mDelTaTranslate = mCurrentSamplePosition - mPositionToSet;
-            Vector3 tmpSave = (mPositionToSet + mDelTaTranslate + mCurrentSampleRotation * BoxOffset + offset);
+            mDeltaTranslate = mCurrentSamplePosition - mPositionToSet;
+            Vector3 tmpSave = (mPositionToSet + mDeltaTranslate + mCurrentSampleRotation * BoxOffset + offset);
             mPositionToSet = Vector3.Lerp(mPositionToSet, tmpSave, RealDeltaTime * 3.5f);
             mRotationToSet = mCurrentSampleRotation;
             RealCarPosition.x = mPositionToSet.x;

@@ -115,8 +115,8 @@ namespace CarPhy
                     }
                 }
 
-                mDelTaTranslate = mCurrentSamplePosition - mPositionToSet;
-                Vector3 tmp = (mPositionToSet + mDelTaTranslate + mCurrentSampleRotation * MOVE_EULER * mDefaultOffset);
+                mDeltaTranslate = mCurrentSamplePosition - mPositionToSet;
+                Vector3 tmp = (mPositionToSet + mDeltaTranslate + mCurrentSampleRotation * MOVE_EULER * mDefaultOffset);
                 mPositionToSet = Vector3.Lerp(mPositionToSet, tmp, RealDeltaTime * 3.5f);
                 mRotationToSet = mCurrentSampleRotation;
                 RealCarPosition.x = mPositionToSet.x;

@@ -19,7 +19,7 @@ namespace CarPhy
         readonly int COLLIDER_LAYER = 25;
 
         float mDir;
-        float mSampleyRotate;
+        float mSampleYRotate;
         float mRadDeltaAngle;
         Vector3 mTargetOffset;
         float mCurRadius;
@@ -70,12 +70,12 @@ namespace CarPhy
         float DRIFT_SPEED_UP_MAX = 0f;
         float DRIFT_SPEED_UP_POWER = 0f;
 
-        protected bool mFristCollideEnter = false;
+        protected bool mFirstCollideEnter = false;
         protected bool mUnlockCtrl = false;
 
-        protected Vector3 mShowCarangles = Vector3.zero;
+        protected Vector3 mShowCarAngles = Vector3.zero;
         protected Vector3 mDriftOffset = Vector3.zero;
-        protected Quaternion mCartargetRot;
+        protected Quaternion mCarTargetRot;
         protected Quaternion mDirectionRot;
         protected bool mLockLine;
 
@@ -358,27 +358,27 @@ namespace CarPhy
 
             mDir = MathfEx.GetDirByDistance(mCurDisLeftSide, mCurDisRightSide);
 
-            mSampleyRotate = mCurrentSampleRotation.eulerAngles.y;
+            mSampleYRotate = mCurrentSampleRotation.eulerAngles.y;
             mShowRotation.x = mCurrentSampleRotation.eulerAngles.x;
             mShowRotation.z = mCurrentSampleRotation.eulerAngles.z;
-            mDeltaAngle = Mathf.DeltaAngle(mSampleyRotate, mShowRotation.y);
+            mDeltaAngle = Mathf.DeltaAngle(mSampleYRotate, mShowRotation.y);
             float keyDown = Mathf.Abs(mLastKeyState.HorizontalDrawboard);
             int keyDir = (int)Mathf.Sign(mController.Rotate);
 
             if (mController.IsAutoDrive)
             {
-                mShowRotation.y = Mathf.LerpAngle(mShowRotation.y, 0 + mSampleyRotate, RealDeltaTime * CarController.rotate * LEFT_RIGHT_SHOW_MAX_ANGLE_DELTA) % 360;
+                mShowRotation.y = Mathf.LerpAngle(mShowRotation.y, 0 + mSampleYRotate, RealDeltaTime * CarController.rotate * LEFT_RIGHT_SHOW_MAX_ANGLE_DELTA) % 360;
             }
             else if (mController.IsLeftKeyDown || mController.IsRightKeyDown)
             {
                 float speedMul = Mathf.Clamp(mSpeedUp, MIN_ROTATE_SPEED_MUL, MAX_ROTATE_SPEED_MUL);
                 if (CarController.mGravity)
                 {
-                    mShowRotation.y = Mathf.LerpAngle(mShowRotation.y, LEFT_RIGHT_SHOW_MAX_ANGLE * mLastKeyState.HorizontalDrawboard + mSampleyRotate, RealDeltaTime * CarController.rotate * LEFT_RIGHT_SHOW_MAX_ANGLE_DELTA * speedMul) % 360;
+                    mShowRotation.y = Mathf.LerpAngle(mShowRotation.y, LEFT_RIGHT_SHOW_MAX_ANGLE * mLastKeyState.HorizontalDrawboard + mSampleYRotate, RealDeltaTime * CarController.rotate * LEFT_RIGHT_SHOW_MAX_ANGLE_DELTA * speedMul) % 360;
                 }
                 else
                 {
-                    mShowRotation.y = Mathf.LerpAngle(mShowRotation.y, LEFT_RIGHT_SHOW_MAX_ANGLE * keyDir + mSampleyRotate, RealDeltaTime * keyDown * LEFT_RIGHT_SHOW_MAX_ANGLE_DELTA * speedMul) % 360;
+                    mShowRotation.y = Mathf.LerpAngle(mShowRotation.y, LEFT_RIGHT_SHOW_MAX_ANGLE * keyDir + mSampleYRotate, RealDeltaTime * keyDown * LEFT_RIGHT_SHOW_MAX_ANGLE_DELTA * speedMul) % 360;
                 }
 
             }
@@ -390,8 +390,8 @@ namespace CarPhy
             mOffset = Vector3.Lerp(mOffset, mTargetOffset, time);
             mRotationToSet = Quaternion.Lerp(mRotationToSet, Quaternion.Euler(mShowRotation), time);
 
-            mDelTaTranslate = mCurrentSamplePosition + mCurrentSampleRotation * MOVE_EULER * mOffset - mPositionToSet;
-            Vector3 posToSet = mPositionToSet + mDelTaTranslate + mCurrentSampleRotation * BoxOffset + mCurrentSampleRotation * mDriftOffset;
+            mDeltaTranslate = mCurrentSamplePosition + mCurrentSampleRotation * MOVE_EULER * mOffset - mPositionToSet;
+            Vector3 posToSet = mPositionToSet + mDeltaTranslate + mCurrentSampleRotation * BoxOffset + mCurrentSampleRotation * mDriftOffset;
             mPositionToSet = Vector3.Lerp(mPositionToSet, posToSet, time);
 
             mVelocity = mCurrentSamplePosition - mLastPosition;
@@ -430,16 +430,16 @@ namespace CarPhy
             mCollisionPointList.Clear();
         }
 
-        void UpdateCarBody(float deltaTime, float deltaAngle, bool drfit)
+        void UpdateCarBody(float deltaTime, float deltaAngle, bool drift)
         {
-            if (!drfit)
+            if (!drift)
             {
                 mDriftNode.localRotation = Quaternion.Lerp(mDriftNode.localRotation, Quaternion.identity, RealDeltaTime * 2f);
             }
             deltaAngle = (int)Mathf.DeltaAngle(mRoot.eulerAngles.y, mCurrentSampleRotation.eulerAngles.y);
-            mShowCarangles = new Vector3(0, 0, deltaAngle);
-            mCartargetRot = Quaternion.Euler(mShowCarangles);
-            mCarBody.localRotation = Quaternion.Lerp(mCarBody.localRotation, mCartargetRot, RealDeltaTime);
+            mShowCarAngles = new Vector3(0, 0, deltaAngle);
+            mCarTargetRot = Quaternion.Euler(mShowCarAngles);
+            mCarBody.localRotation = Quaternion.Lerp(mCarBody.localRotation, mCarTargetRot, RealDeltaTime);
         }
 
         void UpdateDrift(EDRIFT_STATE type, float deltaTime)
@@ -507,8 +507,8 @@ namespace CarPhy
             Vector3 target = (angleHitSurface + nowAngle);
 
             mCurrentGroundRot = Quaternion.Lerp(mCurrentGroundRot, Quaternion.Euler(target), RealDeltaTime * 6);
-            mShowCarangles = new Vector3(0, expectAngle, 0);
-            mDriftNodeRot = Quaternion.Lerp(mDriftNodeRot, Quaternion.Euler(mShowCarangles), deltaAngle * RealDeltaTime);
+            mShowCarAngles = new Vector3(0, expectAngle, 0);
+            mDriftNodeRot = Quaternion.Lerp(mDriftNodeRot, Quaternion.Euler(mShowCarAngles), deltaAngle * RealDeltaTime);
             mDriftNode.localRotation = mDriftNodeRot * mCurrentGroundRot;
             mLastTerrainPoint = nowAngle;
         }
