@@ -81,7 +81,7 @@ namespace CarPhy
 
         protected DriftObject mDriftObject;
         protected float mLastMoveAngle;
-        protected CarWheelCollision mCarController;
+        protected CarWheelCollision mWheelCollision;
         protected Quaternion mCurrentGroundRot;
         protected Vector3 mLastTerrainPoint;
         protected Quaternion mDriftNodeRot;
@@ -95,8 +95,8 @@ namespace CarPhy
             mAnimNode = mCar.Find("car");
             mDriftNode = mCarBody.Find("carmode/carbody/car");
 
-            mCarController = new CarWheelCollision();
-            mCarController.SetupCarWheel(mDriftNode);
+            mWheelCollision = new CarWheelCollision();
+            mWheelCollision.SetupCarWheel(mDriftNode);
 
             mBox = root.GetComponentInChildren(typeof(BoxCollider)) as BoxCollider;
             if (mBox == null)
@@ -281,21 +281,21 @@ namespace CarPhy
                 mSpeedUp *= COLLISION_DOWN;
             }
 
-            float umSpeedUp = 0;
+            float collisionSpeedUpPower = 0;
             float deltaSpeed = 0;
 
             if (IsCollisionSpeedUp)
             {
-                umSpeedUp = COLLISION_SPEED_UP_POWER;
+                collisionSpeedUpPower = COLLISION_SPEED_UP_POWER;
                 deltaSpeed = COLLISION_SPEED_UP_MAX;
             }
 
-            float dmSpeedUp = 0;
+            float driftSpeedUpPower = 0;
             float deltaDriftSpeed = 0;
 
             if (mLastDriftState == EDRIFT_STATE.Drift)
             {
-                dmSpeedUp = DRIFT_SPEED_UP_POWER;
+                driftSpeedUpPower = DRIFT_SPEED_UP_POWER;
                 deltaDriftSpeed = DRIFT_SPEED_UP_MAX;
             }
 
@@ -305,11 +305,11 @@ namespace CarPhy
                 {
                     mSpeedUp = 0.8f;
                 }
-                mSpeedUp = Mathf.Clamp(mSpeedUp + RealDeltaTime * (SPEED_UP_DELTA + umSpeedUp + dmSpeedUp), 0f, 1f + MAX_SPEED_UP + deltaSpeed + deltaDriftSpeed);
+                mSpeedUp = Mathf.Clamp(mSpeedUp + RealDeltaTime * (SPEED_UP_DELTA + collisionSpeedUpPower + driftSpeedUpPower), 0f, 1f + MAX_SPEED_UP + deltaSpeed + deltaDriftSpeed);
             }
             else
             {
-                mSpeedUp = Mathf.Clamp(mSpeedUp + RealDeltaTime * (SPEED_UP_DELTA + umSpeedUp + dmSpeedUp), 0f, 1f + deltaSpeed + deltaDriftSpeed);
+                mSpeedUp = Mathf.Clamp(mSpeedUp + RealDeltaTime * (SPEED_UP_DELTA + collisionSpeedUpPower + driftSpeedUpPower), 0f, 1f + deltaSpeed + deltaDriftSpeed);
             }
 
             mMulSpeed = Mathf.Lerp(mMulSpeed, 0f, deltaTime);
@@ -402,10 +402,10 @@ namespace CarPhy
             mSamplePointVector = mCurrentSamplePosition - mLastSamplePoint;
             mLastSamplePoint = mCurrentSamplePosition;
 
-            mCarController.BeginPick();
+            mWheelCollision.BeginPick();
             UpdateDrift(mDriftState, RealDeltaTime);
             UpdateCarBody(deltaTime, mDeltaAngle, EDRIFT_STATE.None != mDriftState);
-            mCarController.EndPick();
+            mWheelCollision.EndPick();
 
             RealCarPosition.x = mPositionToSet.x;
             RealCarPosition.z = mPositionToSet.z;
@@ -501,7 +501,7 @@ namespace CarPhy
 
             Vector3 angleHitSurface = new Vector3(angleX, 0, angleZ);
 
-            Vector3 nowAngle = mCarController.GetTargetRotation(forward, right);
+            Vector3 nowAngle = mWheelCollision.GetTargetRotation(forward, right);
             nowAngle.x = nowAngle.x * flagX;
             nowAngle.z = nowAngle.z * flagZ;
             Vector3 target = (angleHitSurface + nowAngle);

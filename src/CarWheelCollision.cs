@@ -169,14 +169,13 @@ namespace CarPhy
 
 
                       // Average FB Angle
-                      private float avePitchAngle(Vector3 defaultForward)
+                      private float avePitchAngle(Vector3 forward)
                       {
                                     float ret = 0.0F;
                                     {      
                                                   // Front
                                                   CarRaycastPick frontPick =  GetWheelPick( EWHEEL_POS.FRONT  );
                                                   Vector3 normal = frontPick.mCurRaycastPick.normal;
-                                                  Vector3 forward = defaultForward;
                                                   Vector3 across = Vector3.Cross( normal , forward   );
                                                   Vector3 across2 = Vector3.Cross( across , normal   );
                                                   float angle1 = Vector3.Angle( across2 , forward  );
@@ -195,24 +194,23 @@ namespace CarPhy
 
 
                       // Average LR Roll
-                      private float aveRollAngle(Vector3 defaultRight)
+                      private float aveRollAngle(Vector3 right)
                       {
                                     float ret = 0.0F;
                                     {
                                                   // Left
                                                   CarRaycastPick leftPick =  GetWheelPick( EWHEEL_POS.LEFT  );
                                                   Vector3 normal = leftPick.mCurRaycastPick.normal;
-                                                  Vector3 forward = defaultRight;
-                                                  Vector3 across = Vector3.Cross( forward , normal   );
+                                                  Vector3 across = Vector3.Cross( right , normal   );
                                                   Vector3 across2 = Vector3.Cross( normal , across   );
-                                                  float angle1 = Vector3.Angle( across2 , forward );
+                                                  float angle1 = Vector3.Angle( across2 , right );
                                                   
                                                   // Right
                                                   CarRaycastPick rightPick =  GetWheelPick( EWHEEL_POS.RIGHT  );
                                                   normal = rightPick.mCurRaycastPick.normal;
-                                                  across = Vector3.Cross( forward , normal   );
+                                                  across = Vector3.Cross( right , normal   );
                                                   across2 = Vector3.Cross( normal , across   );
-                                                  float angle2 = Vector3.Angle( across2 , forward );
+                                                  float angle2 = Vector3.Angle( across2 , right );
 
                                                   // Calculate
                                                   ret = angle1;
