@@ -161,8 +161,8 @@ namespace CarPhy
             Vector3 offset = mCurrentSampleRotation * (Vector3.right * CURRENT_VALUE);
 
             mDeltaTranslate = mCurrentSamplePosition - mPositionToSet;
-            Vector3 tmpSave = (mPositionToSet + mDeltaTranslate + mCurrentSampleRotation * BoxOffset + offset);
-            mPositionToSet = Vector3.Lerp(mPositionToSet, tmpSave, RealDeltaTime * 3.5f);
+            Vector3 posToSet = mPositionToSet + mDeltaTranslate + mCurrentSampleRotation * BoxOffset + offset;
+            mPositionToSet = Vector3.Lerp(mPositionToSet, posToSet, RealDeltaTime * 3.5f);
             mRotationToSet = mCurrentSampleRotation;
             RealCarPosition.x = mPositionToSet.x;
             RealCarPosition.z = mPositionToSet.z;

@@ -57,12 +57,12 @@ namespace CarPhy
 
         private void MoveToStart()
         {
-            AISampleInfo tmpInfo = AISampleList.Instance().GetPoint(mCurrentSampleIndex);
-            if (tmpInfo != null)
+            AISampleInfo startSample = AISampleList.Instance().GetPoint(mCurrentSampleIndex);
+            if (startSample != null)
             {
-                mEscapedTime = tmpInfo.mTime;
-                mRotationToSet = tmpInfo.mRotation;
-                mPositionToSet = tmpInfo.mPosition;
+                mEscapedTime = startSample.mTime;
+                mRotationToSet = startSample.mRotation;
+                mPositionToSet = startSample.mPosition;
                 mPositionToSet += mRotationToSet * MOVE_EULER * mDefaultOffset;
                 RealCarPosition.x = mPositionToSet.x;
                 RealCarPosition.z = mPositionToSet.z;
@@ -116,8 +116,8 @@ namespace CarPhy
                 }
 
                 mDeltaTranslate = mCurrentSamplePosition - mPositionToSet;
-                Vector3 tmp = (mPositionToSet + mDeltaTranslate + mCurrentSampleRotation * MOVE_EULER * mDefaultOffset);
-                mPositionToSet = Vector3.Lerp(mPositionToSet, tmp, RealDeltaTime * 3.5f);
+                Vector3 posToSet = mPositionToSet + mDeltaTranslate + mCurrentSampleRotation * MOVE_EULER * mDefaultOffset;
+                mPositionToSet = Vector3.Lerp(mPositionToSet, posToSet, RealDeltaTime * 3.5f);
                 mRotationToSet = mCurrentSampleRotation;
                 RealCarPosition.x = mPositionToSet.x;
                 RealCarPosition.z = mPositionToSet.z;
