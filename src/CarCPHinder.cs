@@ -52,7 +52,7 @@ namespace CarPhy
         public override void SetCarParam(CarParam param)
         {
             AIBase.MAX_SPEED = param.MAX_SPEED;
-            MAX_SPEED_UP = (param.MAX_SPEED_UP);
+            MAX_SPEED_UP = param.MAX_SPEED_UP;
         }
 
         private void MoveToStart()

@@ -324,7 +324,7 @@ namespace CarPhy
             {
                 if (mEscapedTime < mAIOffset.mTimeOffset)
                 {
-                    mT = (mEscapedTime / mAIOffset.mTimeOffset);
+                    mT = mEscapedTime / mAIOffset.mTimeOffset;
                     mCurrentSamplePosition = Vector3.Lerp(mAIOffset.mStartPos, mAIOffset.mToPos, mT);
                     mCurrentSampleRotation = Quaternion.Lerp(mAIOffset.mStartRotation, mAIOffset.mToRotation, mT);
                 }
@@ -383,8 +383,7 @@ namespace CarPhy
 
             }
 
-            float radius = BIG_CYCLE_RADIUS;
-            mCurRadius = Mathf.Lerp(mCurRadius, radius, time * mSpeedUp);
+            mCurRadius = Mathf.Lerp(mCurRadius, BIG_CYCLE_RADIUS, time * mSpeedUp);
             mRadDeltaAngle = -mDeltaAngle * Mathf.Deg2Rad;
             mTargetOffset = new Vector3(mCurRadius * Mathf.Cos(mRadDeltaAngle), 0, mCurRadius * Mathf.Sin(mRadDeltaAngle));
             mOffset = Vector3.Lerp(mOffset, mTargetOffset, time);
@@ -504,7 +503,7 @@ namespace CarPhy
             Vector3 nowAngle = mWheelCollision.GetTargetRotation(forward, right);
             nowAngle.x = nowAngle.x * flagX;
             nowAngle.z = nowAngle.z * flagZ;
-            Vector3 target = (angleHitSurface + nowAngle);
+            Vector3 target = angleHitSurface + nowAngle;
 
             mCurrentGroundRot = Quaternion.Lerp(mCurrentGroundRot, Quaternion.Euler(target), RealDeltaTime * 6);
             mShowCarAngles = new Vector3(0, expectAngle, 0);
@@ -568,9 +567,7 @@ namespace CarPhy
         {
             Color color = PickColorList.CLEAR_COLOR;
             Transform rTrans;
-            Vector3 down = Vector3.down;
-            Vector3 origin = mRoot.position;
-            if (PickLayer(origin, down, layer, out rTrans))
+            if (PickLayer(mRoot.position, Vector3.down, layer, out rTrans))
             {
                 if (null != rTrans)
                 {

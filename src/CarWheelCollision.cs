@@ -39,7 +39,7 @@ namespace CarPhy
 
                       // Pick Layer Option
                       // MASK 
-                      static public readonly int PICK_LAYER = (int)0x00080000 ;
+                      static public readonly int PICK_LAYER = 0x00080000 ;
                       static public readonly float CAR_RAY_MAX_DISTANCE = 10.0F ;
 
                       // Pick Function

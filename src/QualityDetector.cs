@@ -76,7 +76,7 @@ namespace CarPhy
 
         private RuntimeQuality Internal_DetectQuality()
         {
-            RuntimeQuality rq = null;
+            RuntimeQuality rq;
             DetectQualityByPlatform(out rq);
             return rq;
         }
