@@ -57,9 +57,9 @@ namespace CarPhy {
 
 
         private ECAR_STATE Internal_CalculateCarState(Color currentColor,
-                                                     float speedUp,
-                                                     float deltaTime,
-                                                     out EDRIFT_STATE driftState)
+                                                      float speedUp,
+                                                      float deltaTime,
+                                                      out EDRIFT_STATE driftState)
         {
             ECAR_STATE state = ECAR_STATE.None;
             mCurrentPickColor = currentColor;
