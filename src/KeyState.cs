@@ -26,7 +26,7 @@ namespace CarPhy
         public float Vertical { set { mVertical = value; } }
 
         // Copy CarController 
-        public void CopyController(CarPhy.CarController cc)
+        public void CopyController(CarController cc)
         {
             LastDownKeyDown = cc.IsDownKeyDown;
             LastUpKeyDown = cc.IsUpKeyDown;

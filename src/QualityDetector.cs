@@ -36,7 +36,7 @@ namespace CarPhy
         }
 
         public EGAME_QUALITY mCurrentQuality;
-        public UnityEngine.QualityLevel mTargetLevel;
+        public QualityLevel mTargetLevel;
         public bool mIsMirror;
         public bool mIsUseRenderTexture;
         public int mRenderTextureSize;
